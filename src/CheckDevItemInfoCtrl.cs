@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using LtJson;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -107,7 +106,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         strCenterBody = "|||typename|||{\"UserId\":\"" + id + "\",\"UserName\":\"" + name + "\",\"RequestId\":null,\"PhoneNum\":\"" + phonenum + "\"";
 
         gm.BackScene = "DevVehicleExtensionScene";
-        if (gm.UiLoadType == DeviceDetailType.CheckSelfPhone)
+        if (gm.UiLoadType == UIControlTYPE.CheckSelfPhone)
         {
             gm.BackScene = "DeviceListScene";
         }
@@ -289,11 +288,11 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
     {
         // Polls every 8 seconds after a lamp command until the device confirms it, which sets
         // lightType to None and ends the chain. With the limit of 10 and the count starting at 0
-        // this makes up to 11 requests.
+        // this makes up to 10 requests.
         if (lightType != LightType.None)
         {
             //控制刷新次数上限, 8秒刷新一次
-            if (iRefreshCount <= iMaxRefreshCount)
+            if (iRefreshCount < iMaxRefreshCount)
             {
                 yield return new WaitForSeconds(8.0f);
                 RefreshReq();

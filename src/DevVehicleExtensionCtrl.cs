@@ -278,9 +278,8 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
             mDownPic.Add(2, false);
         }
 
-        // Slot 3 is gated on FrontDoorPic being inactive, while slot 4 below is gated on
-        // WeightSensorPic, crossed with the image each slot fills.
-        if (!FrontDoorPic.gameObject.activeSelf && !string.IsNullOrEmpty(mExtensionData.WeightSensorPic))
+        // Slots 3 and 4, like 0-2, are gated on the image that each slot fills.
+        if (!WeightSensorPic.gameObject.activeSelf && !string.IsNullOrEmpty(mExtensionData.WeightSensorPic))
         {
             mDownPic.Add(3, true);
         }
@@ -289,7 +288,7 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
             mDownPic.Add(3, false);
         }
 
-        if (!WeightSensorPic.gameObject.activeSelf && !string.IsNullOrEmpty(mExtensionData.FrontDoorPic))
+        if (!FrontDoorPic.gameObject.activeSelf && !string.IsNullOrEmpty(mExtensionData.FrontDoorPic))
         {
             mDownPic.Add(4, true);
         }

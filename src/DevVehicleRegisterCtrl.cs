@@ -566,7 +566,7 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
         form.AddField("RightTurn", TgRightTurn.isOn.ToString());
         form.AddField("DistanceLight", TgDistanceLight.isOn.ToString());
         form.AddField("LowLight", TgLowLight.isOn.ToString());
-        // CutOffOilPower appears in the logged JSON but is not added to the form.
+        form.AddField("CutOffOilPower", TgCutOffOilPower.isOn.ToString());
         form.AddField("Anode", TgAnode.isOn.ToString());
         form.AddField("Cathode", TgCathode.isOn.ToString());
         form.AddField("DriverPhoneNum", Phone.text);

@@ -316,7 +316,7 @@ public class GameManager : MonoBehaviour {
 		itemData.DevId = (int)json.GetField("DevId").n;
 
 		json = json.GetField ("Vehicle");
-		itemData.DevId = (int)json.GetField("DepartmentId").n;
+		itemData.DepartmentId = (int)json.GetField("DepartmentId").n;
 		itemData.DepartmentName = json.GetField ("DepartmentName").str;
 		Debug.Log ("DeviceNo=" + itemData.DeviceNo + " DepartmentName=" + itemData.DepartmentName);
 		if (itemData != null)
