@@ -195,7 +195,7 @@ public static class Player
         row.transform.parent = list.transform;
         DeviceItemCtrl item = (DeviceItemCtrl)Wire(row, typeof(DeviceItemCtrl));
         item.WarpContent = list;
-        item.ID = CountRows(list.transform);
+        item.ID = CountRows(list.transform) - 1;
         item.DeviceData = new VehicleInfo { DeviceNo = deviceNo, VehicleNo = vehicleNo };
         return "row " + item.name + "\n";
     }
