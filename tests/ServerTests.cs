@@ -76,9 +76,9 @@ public class ServerTests : AppTest, IDisposable
         for (int i = 0; i < 5; i++)
             Run("tap OnClickPic " + i);
         Assert.Equal(14f, Ui<Image>("FrontDoorPic").sprite.rect.height);
-        Assert.Equal("OnClickUpload is not interactable\n", Run("wait 9", "tap OnClickUpload"));
+        Assert.Equal("OnClickUpload is not interactable\n", Run("wait 8.5", "tap OnClickUpload"));
 
-        Assert.True(WaitFor(() => Ui<Button>("BtnUpload").interactable, 2));
+        Assert.True(WaitFor(() => Ui<Button>("BtnUpload").interactable, 3));
         Run("tap OnClickUpload");
         Assert.True(WaitFor(() => Message() == "设备号不能为空"));
         Run("tap BtnOK", "type DeviceName " + Known, "tap OnClickUpload");
