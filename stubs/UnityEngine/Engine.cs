@@ -248,8 +248,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Escape
+        Escape = 27
     }
 
     public static class Input

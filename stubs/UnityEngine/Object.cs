@@ -34,11 +34,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object obj)
-        {
-            return obj != null;
-        }
-
         public override bool Equals(object other)
         {
             return this == other as Object;
@@ -90,10 +85,6 @@ namespace UnityEngine
         private bool m_Active = true;
         private bool m_Destroying;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -104,11 +95,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return (Transform)m_Components[0]; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -286,11 +272,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class
         {
             return m_GameObject.GetComponent<T>();
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
         }
 
         internal Component CloneFor(GameObject owner)
