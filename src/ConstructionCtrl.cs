@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// 施工单列表界面: lists one page of construction orders; choosing one opens the register screen
-/// for it.
+/// for it, or the list of its vehicles. It also opens the list of installed devices.
 /// </summary>
 public class ConstructionCtrl : MonoBehaviour
 {
@@ -19,17 +19,8 @@ public class ConstructionCtrl : MonoBehaviour
         gm = GameManager.GetInstance();
         gm.CurCanvas = GameObject.Find("Canvas");
         gm.BackScene = "LoginScene";
-        if (!Utils.HasNetwork())
-        {
-            Utils.ShowLoadingUI("网络连接失败\n请重试", true);
-            return;
-        }
-        Utils.ShowLoadingUI();
-        WWWForm form = new WWWForm();
-        Dictionary<string, string> headers = form.headers;
-        headers["UserId"] = PlayerPrefs.GetInt("UserID", 1).ToString();
         string url = NetManager.GetInstance().GetConstructioneListUrl(gm.CurPage, gm.PageSize);
-        NetManager.GetInstance().Call(url, null, headers, null, gameObject, "ConstructionOrderCallBack");
+        Utils.CallServer(url, gameObject, "ConstructionOrderCallBack");
     }
 
     void ConstructionOrderCallBack(string data)
@@ -60,6 +51,19 @@ public class ConstructionCtrl : MonoBehaviour
         gm.UiCtrlType = UIControlTYPE.Register;
         gm.UiLoadType = UIControlTYPE.Register;
         new LoaderScene("DevVehicleRegisterScene", this, null, false, false).load();
+    }
+
+    //已安装设备列表
+    public void OnClickDeviceList()
+    {
+        new LoaderScene("DeviceListScene", this, null, false, false).load();
+    }
+
+    //施工单下的车辆
+    public void OnClickVehicles(int index)
+    {
+        gm.m_ConstructionOrderData = mOrders[index];
+        new LoaderScene("VehicleListByOrderScene", this, null, false, false).load();
     }
 
     public void OnClickBack()

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// 公共界面: the loading, message and exit panels made from GameManager's prefabs.
@@ -13,6 +14,21 @@ public class Utils
     public static bool HasNetwork()
     {
         return Application.internetReachability != NetworkReachability.NotReachable;
+    }
+
+    //带用户Id请求服务器, 无网络时提示
+    public static void CallServer(string url, GameObject target, string funName)
+    {
+        if (!HasNetwork())
+        {
+            ShowLoadingUI("网络连接失败\n请重试", true);
+            return;
+        }
+        ShowLoadingUI();
+        WWWForm form = new WWWForm();
+        Dictionary<string, string> headers = form.headers;
+        headers["UserId"] = PlayerPrefs.GetInt("UserID", 1).ToString();
+        NetManager.GetInstance().Call(url, null, headers, null, target, funName);
     }
 
     //面板放在当前画布下

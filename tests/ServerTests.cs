@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -45,6 +46,20 @@ public class ServerTests : AppTest, IDisposable
         return new HttpClient().GetStringAsync(m_Server.Urls.First() + "/api/Construction?deviceNo=" + Known).Result;
     }
 
+    // Registers a device straight with the server, as another installer's phone would.
+    private void RegisterOnServer(string deviceNo, int constructionId)
+    {
+        Dictionary<string, string> fields = new Dictionary<string, string> { { "DeviceNo", deviceNo }, { "VehicleNo", "沪C" + deviceNo }, { "ConstructionId", constructionId.ToString() } };
+        new HttpClient().PostAsync(m_Server.Urls.First() + "/api/Construction", new FormUrlEncodedContent(fields)).Result.EnsureSuccessStatusCode();
+    }
+
+    // The device numbers of the list's rows, in order.
+    private static string Rows()
+    {
+        UIWarpContent list = Ui<UIWarpContent>("WarpContent");
+        return list == null ? null : string.Join(" ", list.transform.Cast<Transform>().Select(row => row.GetComponent<DeviceItemCtrl>().DeviceName.text));
+    }
+
     // Registers the known device with its first photo, calling the upload handler at once.
     private void RegisterThroughApp()
     {
@@ -66,10 +81,21 @@ public class ServerTests : AppTest, IDisposable
     }
 
     [Fact]
+    public void LoginChecksThePairAndKeepsTheUser()
+    {
+        Run("type UserName 张工", "type UserPwd pw", "tap OnClickLogin");
+        Assert.True(WaitFor(() => Message() == "用户名或密码错误"));
+        Assert.Equal("LoginScene", Scene());
+        Run("tap BtnOK", "type UserPwd pw7", "tap OnClickLogin");
+        Assert.True(WaitFor(() => Scene() == "ConstructionListScene"));
+        Assert.Equal(7, PlayerPrefs.GetInt("UserID", 1));
+    }
+
+    [Fact]
     public void RegisterListsOrdersAndUploadsAfterTenSeconds()
     {
         Run("load ConstructionListScene");
-        Assert.True(WaitFor(() => Ui<Text>("OrderList").text == "0. 港区安装 施工中 0/2\n"));
+        Assert.True(WaitFor(() => Ui<Text>("OrderList").text == "0. 港区安装 施工中 0/2\n1. 堆场安装 待施工 0/1\n"));
         Run("tap OnClickOrder 0");
         Assert.True(WaitFor(() => Scene() == "DevVehicleRegisterScene"));
         Run("type VehicleNo 沪B99", "type Phone 13700000000", "tap OnClick4");
@@ -134,7 +160,9 @@ public class ServerTests : AppTest, IDisposable
         Assert.Equal("熄灯", Ui<Text>("Leight").text);
 
         Gm.m_ConstructionData.RefreshDepartmentData(Known, new DepartmentData { DepartmentName = "本地" });
-        Run("load DeviceListScene", "row " + Known + " 沪B99", "tap 00 OnClick");
+        Run("load DeviceListScene");
+        Assert.True(WaitFor(() => Rows() == Known));
+        Run("tap 00 OnClick");
         Assert.True(WaitFor(() => Scene() == "CheckDevInfoScene" && Ui<Text>("CompanyName").text == "本地"));
     }
 
@@ -158,10 +186,38 @@ public class ServerTests : AppTest, IDisposable
     }
 
     [Fact]
-    public void UnknownDeviceIsRefused()
+    public void DeviceListSearchesAndChecksItsRows()
     {
-        Run("load DeviceListScene", "row 100 沪C1", "tap 00 OnClick");
+        RegisterOnServer(Known, 5);
+        RegisterOnServer("100", 6);
+        Run("load ConstructionListScene", "tap OnClickDeviceList");
+        Assert.True(WaitFor(() => Rows() == Known + " 100"));
+        Run("tap 01 OnClick");
         Assert.True(WaitFor(() => Message() == "设备不存在: 100"));
         Assert.Equal("DeviceListScene", Scene());
+
+        Run("tap BtnOK", "type SearchNumber 0009", "tap OnClickSearch");
+        Assert.True(WaitFor(() => Rows() == Known));
+        Run("tap 00 OnClick");
+        Assert.True(WaitFor(() => Scene() == "CheckDevInfoScene"));
+        Run("tap OnClickBack");
+        Assert.True(WaitFor(() => Scene() == "DeviceListScene" && Rows() == Known + " 100"));
+    }
+
+    [Fact]
+    public void VehiclesOfAnOrderOpenTheirRegistration()
+    {
+        RegisterOnServer(Known, 5);
+        RegisterOnServer("100", 6);
+        Gm.UiLoadType = UIControlTYPE.Register;
+        Run("load ConstructionListScene");
+        Assert.True(WaitFor(() => Ui<Text>("OrderList").text != string.Empty));
+        Run("tap OnClickVehicles 1");
+        Assert.True(WaitFor(() => Rows() == "100"));
+        Run("tap 00 BtnInfo");
+        Assert.True(WaitFor(() => Scene() == "DevVehicleExtensionScene"));
+        Assert.Equal("100", Ui<Text>("DeviceName").text);
+        Run("tap OnClickBack");
+        Assert.True(WaitFor(() => Scene() == "VehicleListByOrderScene" && Rows() == "100"));
     }
 }

@@ -8,7 +8,9 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -16,7 +18,7 @@ public static class Player
 {
     // Handlers whose button is one of the controller's own Button fields.
     private static readonly Dictionary<string, string> s_ButtonFor = new Dictionary<string, string> { { "OnClickUpload", "BtnUpload" } };
-    private static readonly Type[] s_UiTypes = { typeof(Text), typeof(Image), typeof(Toggle), typeof(InputField), typeof(Button) };
+    private static readonly Type[] s_UiTypes = { typeof(Text), typeof(Image), typeof(Toggle), typeof(InputField), typeof(Button), typeof(UIWarpContent) };
     private static int s_TapArg;
 
     public static void Main()
@@ -50,8 +52,8 @@ public static class Player
         AddScreen("DevVehicleRegisterScene", typeof(DevVehicleRegisterCtrl));
         AddScreen("DevVehicleExtensionScene", typeof(DevVehicleExtensionCtrl));
         AddScreen("CheckDevInfoScene", typeof(CheckDevItemInfoCtrl));
-        AddScreen("DeviceListScene", typeof(UIWarpContent));
-        AddScreen("VehicleListByOrderScene", typeof(UIWarpContent));
+        AddScreen("DeviceListScene", typeof(DeviceListCtrl));
+        AddScreen("VehicleListByOrderScene", typeof(VehicleListByOrderCtrl));
         SceneManager.LoadScene("LoginScene");
     }
 
@@ -68,7 +70,7 @@ public static class Player
         gm.ExitUIPrefab = Panel("ExitUI", "确定退出?");
         new GameObject("NetManager").AddComponent<NetManager>();
         new GameObject("DataManager").AddComponent<DataManager>();
-        gm.CurCanvas = new GameObject("Canvas");
+        gm.CurCanvas = Wire(new GameObject("Canvas"), typeof(LoginCtrl)).gameObject;
     }
 
     // A blank panel asset: a Text and the buttons that Utils uses.
@@ -86,12 +88,20 @@ public static class Player
         return panel;
     }
 
-    // Adds the controller with a child for each public UI field and a button for each handler.
+    // Adds the controller with a child for each public UI field, a list row asset for a GameObject
+    // field, and a button for each handler.
     private static Component Wire(GameObject holder, Type controller)
     {
         Component ctrl = holder.AddComponent(controller);
         foreach (FieldInfo field in controller.GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
+            if (field.FieldType == typeof(GameObject))
+            {
+                GameObject row = Wire(new GameObject(field.Name), typeof(DeviceItemCtrl)).gameObject;
+                Engine.MakeAsset(row);
+                field.SetValue(ctrl, row);
+                continue;
+            }
             if (Array.IndexOf(s_UiTypes, field.FieldType) < 0)
                 continue;
             GameObject child = new GameObject(field.Name);
@@ -110,7 +120,11 @@ public static class Player
             GameObject child = own != null ? own.gameObject : new GameObject(handler.Name);
             child.transform.parent = holder.transform;
             Button button = child.GetComponent<Button>() ?? child.AddComponent<Button>();
-            button.onClick.AddListener(() => handler.Invoke(ctrl, ps.Length == 1 ? new object[] { s_TapArg } : null));
+            // Saved with the object, so that a copy of an asset taps its own copy of the controller.
+            if (ps.Length == 0)
+                UnityEventTools.AddPersistentListener(button.onClick, (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), ctrl, handler));
+            else
+                button.onClick.AddListener(() => handler.Invoke(ctrl, new object[] { s_TapArg }));
         }
         return ctrl;
     }
@@ -139,8 +153,6 @@ public static class Player
                 Engine.PressKey(KeyCode.Escape);
                 Engine.Run(0);
                 return string.Empty;
-            case "row":
-                return AddRow(words[1], words[2]);
             case "wait":
                 Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                 return string.Empty;
@@ -150,7 +162,7 @@ public static class Player
                 Application.Quit();
                 return string.Empty;
             default:
-                return "commands: load SCENE | tap [OBJECT] HANDLER [ARG] | type FIELD TEXT | key escape | row DEVICENO VEHICLENO | wait SECONDS | show | quit\n";
+                return "commands: load SCENE | tap [OBJECT] HANDLER [ARG] | type FIELD TEXT | key escape | wait SECONDS | show | quit\n";
         }
     }
 
@@ -184,31 +196,6 @@ public static class Player
         button.onClick.Invoke();
         Engine.Run(0);
         return string.Empty;
-    }
-
-    private static string AddRow(string deviceNo, string vehicleNo)
-    {
-        UIWarpContent list = Canvas() == null ? null : Canvas().GetComponentInChildren<UIWarpContent>();
-        if (list == null)
-            return "this scene has no list\n";
-        GameObject row = new GameObject("Row");
-        row.transform.parent = list.transform;
-        DeviceItemCtrl item = (DeviceItemCtrl)Wire(row, typeof(DeviceItemCtrl));
-        item.WarpContent = list;
-        item.ID = CountRows(list.transform) - 1;
-        item.DeviceData = new VehicleInfo { DeviceNo = deviceNo, VehicleNo = vehicleNo };
-        return "row " + item.name + "\n";
-    }
-
-    private static int CountRows(Transform list)
-    {
-        int rows = 0;
-        foreach (Transform child in list)
-        {
-            if (child.GetComponent<DeviceItemCtrl>() != null)
-                rows++;
-        }
-        return rows;
     }
 
     private static GameObject Canvas()

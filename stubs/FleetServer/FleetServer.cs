@@ -1,5 +1,5 @@
 // Stand-in for the fleet platform's HTTP API and for the terminals that it commands: it keeps
-// construction orders, devices and their last reports from a JSON data file, takes
+// users, construction orders, devices and their last reports from a JSON data file, takes
 // registrations and photos in memory, and plays the terminal's part for the roof lamp.
 // The app reaches it through http_proxy, so the platform's host names land here unchanged.
 using System;
@@ -34,6 +34,7 @@ public static class FleetServer
         JsonObject data = JsonNode.Parse(File.ReadAllText(app.Configuration["data"])).AsObject();
         JsonArray orders = data["Orders"].AsArray();
         JsonArray devices = data["Devices"].AsArray();
+        JsonArray users = data["Users"].AsArray();
         List<JsonObject> registrations = new List<JsonObject>();
         Dictionary<string, byte[]> photos = new Dictionary<string, byte[]>();
         object gate = new object();
@@ -41,6 +42,16 @@ public static class FleetServer
         Func<string, JsonObject> device = no => devices.Select(d => d.AsObject()).FirstOrDefault(d => (string)d["DeviceNo"] == no);
         Func<string, JsonObject> registration = no => registrations.FirstOrDefault(r => (string)r["DeviceNo"] == no);
 
+        app.MapGet("api/Login", (HttpRequest request) =>
+        {
+            JsonObject user = users.Select(u => u.AsObject()).FirstOrDefault(u => (string)u["UserName"] == request.Query["username"] && (string)u["UserPwd"] == request.Query["userpwd"]);
+            if (user == null)
+                return Refuse("用户名或密码错误");
+            return Answer(new JsonObject { ["IsSuccess"] = true, ["ReturnValue"] = new JsonObject { ["Id"] = user["Id"].DeepClone(), ["UserName"] = user["UserName"].DeepClone() } });
+        });
+
+        // One registration by deviceNo; a page of registrations by number or by orderID; else a
+        // page of the orders.
         app.MapGet("api/Construction", (HttpRequest request) =>
         {
             lock (gate)
@@ -53,6 +64,15 @@ public static class FleetServer
                 }
                 int pageIndex = int.Parse(request.Query["pageIndex"].FirstOrDefault() ?? "1");
                 int pageSize = int.Parse(request.Query["pageSize"].FirstOrDefault() ?? "10");
+                string number = request.Query["number"];
+                string orderID = request.Query["orderID"];
+                if (number != null || orderID != null)
+                {
+                    JsonObject order = orders.Select(o => o.AsObject()).FirstOrDefault(o => o["OrderID"].ToString() == orderID);
+                    IEnumerable<JsonObject> found = registrations.Where(r => number != null ? ((string)r["DeviceNo"]).Contains(number) : order != null && (int)r["ConstructionId"] == (int)order["Id"]);
+                    JsonArray vehicles = new JsonArray(found.Select(r => (JsonNode)new JsonObject { ["DeviceNo"] = r["DeviceNo"].DeepClone(), ["VehicleNo"] = r["VehicleNo"].DeepClone() }).ToArray());
+                    return Answer(new JsonObject { ["IsSuccess"] = true, ["ReturnValue"] = Page(vehicles, pageIndex, pageSize) });
+                }
                 JsonArray list = new JsonArray();
                 int ready = 0;
                 foreach (JsonObject order in orders.Select(o => o.AsObject()))
@@ -66,20 +86,9 @@ public static class FleetServer
                     item["DeviceInstalledCount"] = installed;
                     list.Add(item);
                 }
-                JsonArray page = new JsonArray(list.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(o => o.DeepClone()).ToArray());
-                return Answer(new JsonObject
-                {
-                    ["IsSuccess"] = true,
-                    ["ReturnValue"] = new JsonObject
-                    {
-                        ["PageIndex"] = pageIndex,
-                        ["PageSize"] = pageSize,
-                        ["TotalCount"] = list.Count,
-                        ["TotalPages"] = (list.Count + pageSize - 1) / pageSize,
-                        ["ReadyCount"] = ready,
-                        ["DataList"] = page
-                    }
-                });
+                JsonObject page = Page(list, pageIndex, pageSize);
+                page["ReadyCount"] = ready;
+                return Answer(new JsonObject { ["IsSuccess"] = true, ["ReturnValue"] = page });
             }
         });
 
@@ -209,6 +218,18 @@ public static class FleetServer
         lamp["LeightRedOn"] = value == "0c02";
         lamp["LeightYelloOn"] = value == "0a02";
         lamp["LeightGreenOn"] = value == "0902";
+    }
+
+    private static JsonObject Page(JsonArray list, int pageIndex, int pageSize)
+    {
+        return new JsonObject
+        {
+            ["PageIndex"] = pageIndex,
+            ["PageSize"] = pageSize,
+            ["TotalCount"] = list.Count,
+            ["TotalPages"] = (list.Count + pageSize - 1) / pageSize,
+            ["DataList"] = new JsonArray(list.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(o => o.DeepClone()).ToArray())
+        };
     }
 
     private static IResult Refuse(string msg)

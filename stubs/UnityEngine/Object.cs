@@ -283,8 +283,8 @@ namespace UnityEngine
             return copy;
         }
 
-        // Fields that point into the copied hierarchy point at the copies; events get no runtime
-        // listeners, as Unity copies only serialized data.
+        // Fields that point into the copied hierarchy point at the copies; events keep only their
+        // persistent calls, pointed the same way, as Unity copies only serialized data.
         internal void RemapReferences(Dictionary<Object, Object> map)
         {
             for (Type type = GetType(); type != typeof(Component); type = type.BaseType)
@@ -295,9 +295,23 @@ namespace UnityEngine
                     if (value is Object obj && map.TryGetValue(obj, out Object mapped))
                         field.SetValue(this, mapped);
                     else if (value is Events.UnityEventBase)
-                        field.SetValue(this, Activator.CreateInstance(field.FieldType));
+                        field.SetValue(this, CopyEvent(value, field.FieldType, map));
                 }
             }
+        }
+
+        private static object CopyEvent(object value, Type type, Dictionary<Object, Object> map)
+        {
+            object copy = Activator.CreateInstance(type);
+            if (value is Events.UnityEvent from)
+            {
+                foreach (Events.UnityAction call in from.m_PersistentCalls)
+                {
+                    object target = map.TryGetValue((Object)call.Target, out Object mapped) ? mapped : call.Target;
+                    ((Events.UnityEvent)copy).m_PersistentCalls.Add((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), target, call.Method));
+                }
+            }
+            return copy;
         }
     }
 

@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine's UI components and events: only the members that src/ and the
-// player call. Nothing is drawn; the player prints the state.
+// Stand-in for the Unity engine's UI components and events, and for the editor's persistent
+// listeners: only the members that src/ and the player call. Nothing is drawn; the player prints
+// the state.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -81,6 +83,8 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
+        // Calls saved with the object, as the editor's persistent listeners are: a copy keeps them.
+        internal readonly List<UnityAction> m_PersistentCalls = new List<UnityAction>();
 
         public void AddListener(UnityAction call)
         {
@@ -94,7 +98,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (UnityAction call in m_Calls.ToArray())
+            foreach (UnityAction call in m_PersistentCalls.Concat(m_Calls).ToArray())
                 call();
         }
     }
@@ -117,6 +121,18 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in m_Calls.ToArray())
                 call(arg0);
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        /// <summary>Saves a call to a method of a UnityEngine.Object with the event's owner.</summary>
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+        {
+            unityEvent.m_PersistentCalls.Add(call);
         }
     }
 }
