@@ -72,6 +72,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
     private Color btnColor;                     //按钮原色
     private LightType lightType;                //当前页面状态
     private int iRefreshCount = 0;              //刷新次数
+    private Coroutine mRefreshCoroutine;        //当前的顶灯刷新协程
     GameManager gm;                             //生成一个游戏管理类对象
     private string strCenterBody;
     private GpsData mGpsData;       //保存请求返回对象
@@ -297,12 +298,12 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
                 yield return new WaitForSeconds(8.0f);
                 RefreshReq();
                 iRefreshCount++;
-                // Each round starts a fresh coroutine instead of looping, so the counter is the
-                // only thing bounding the chain.
-                StartCoroutine(RefreshWithClickLight());
+                // Each round starts a fresh coroutine instead of looping, so the counter bounds
+                // the chain, and the newest round is kept for a new lamp command to stop.
+                mRefreshCoroutine = StartCoroutine(RefreshWithClickLight());
             }
             else
-                StartCoroutine(ResetLightState());
+                mRefreshCoroutine = StartCoroutine(ResetLightState());
         }
     }
 
@@ -622,11 +623,15 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         //显示结果弹框
         Utils.ShowMsgBox(j.GetField("RetMsg").str);
         // The lamp flag is read when the reply arrives, so another command pressed before then
-        // changes whether polling starts.
+        // changes whether polling starts. A new lamp command replaces the polling of the last one.
         if (isClickBtnLight)
         {
             iRefreshCount = 0;
-            StartCoroutine(RefreshWithClickLight());
+            if (mRefreshCoroutine != null)
+            {
+                StopCoroutine(mRefreshCoroutine);
+            }
+            mRefreshCoroutine = StartCoroutine(RefreshWithClickLight());
         }
     }
 

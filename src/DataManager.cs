@@ -51,6 +51,6 @@ public class DataManager : MonoBehaviour
     {
         PlayerPrefs.SetInt("UserID", m_UserData.Id);
         PlayerPrefs.SetString("UserName", m_UserData.UserName);
-        PlayerPrefs.SetString("UserPwd", m_UserData.UserPwd);
+        PlayerPrefs.DeleteKey("UserPwd");
     }
 }

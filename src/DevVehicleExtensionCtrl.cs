@@ -170,7 +170,7 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
         mFilePathsList.Add(path + "FrontDoorPic.jpg");
 
         // The first path list stored for a device number is kept; later visits do not replace it.
-        if (!gm.mPicPathForDeviceNoDict.ContainsKey(mExtensionData.DeviceNo))
+        if (mExtensionData.DeviceNo != null && !gm.mPicPathForDeviceNoDict.ContainsKey(mExtensionData.DeviceNo))
         {
             gm.mPicPathForDeviceNoDict.Add(mExtensionData.DeviceNo, mFilePathsList);
         }
@@ -464,7 +464,7 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
-        if (mExtensionData != null && isDown)
+        if (mExtensionData != null && mExtensionData.DeviceNo != null && isDown)
         {           
             // Slots that were never downloaded are passed on as empty strings.
             gm.m_ConstructionData.RefreshPicData(mExtensionData.DeviceNo, mPicBase64Dict);

@@ -175,10 +175,10 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
             TgCutOffOilPower.isOn = mExtensionData.DevStatus.CutOffOilPower;
         }
         // Cached photos are looked up by device number; nothing is loaded when the device has no
-        // entry or an empty list.
+        // number, no entry or an empty list.
         if (gm.m_ConstructionData.PicBase64ListData.Count > 0)
         {
-            if (gm.m_ConstructionData.PicBase64ListData.ContainsKey(mExtensionData.DeviceNo))
+            if (mExtensionData.DeviceNo != null && gm.m_ConstructionData.PicBase64ListData.ContainsKey(mExtensionData.DeviceNo))
             {
                 mPicBase64 = gm.m_ConstructionData.PicBase64ListData[mExtensionData.DeviceNo];
                 if (mPicBase64 != null)
@@ -195,14 +195,18 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
     }
     /// <summary>
     /// Shows one cached photo every 0.5 s by starting a new coroutine per step, and closes the
-    /// loading dialog after the last. Cached entries beyond index 4 have no Image in mImageDict.
+    /// loading dialog after the last. Cached entries beyond index 4 have no Image in mImageDict,
+    /// and an empty entry, a slot without a photo, shows nothing.
     /// </summary>
     IEnumerator LoadPic()
     {
         if (iPicIndex < iPicCount)
         {
             Debug.Log("iPicIndex="+iPicIndex + " iPicCount=" + iPicCount);
-            SetPic(mImageDict[iPicIndex], gm.Base64StringToSprite(mPicBase64[iPicIndex]));
+            if (!string.IsNullOrEmpty(mPicBase64[iPicIndex]))
+            {
+                SetPic(mImageDict[iPicIndex], gm.Base64StringToSprite(mPicBase64[iPicIndex]));
+            }
             iPicIndex++;
             yield return new WaitForSeconds(0.5f);
             StartCoroutine(LoadPic());
@@ -437,7 +441,7 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
     }
     /// <summary>
     /// Reads the image the native picker saved, loaded at 300 by 300. If it cannot be loaded,
-    /// neither the preview nor the dialog is updated.
+    /// the preview is not updated; the dialog closes either way.
     /// </summary>
     void LoadPic(string name, Image img, int index)
     {
@@ -447,8 +451,8 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
         {
             SetPic(img, sp);
             SavePic(index, sp);
-            Utils.CloseLoadingDialog();
         }
+        Utils.CloseLoadingDialog();
     }
     /// <summary>
     /// Replaces the slot's entry; with no sprite the given base64 string, empty by default, is

@@ -335,6 +335,7 @@ public class GameManager : MonoBehaviour {
 			System.IO.FileAccess.Read);   
 
 		if (fs.Length <= 0) {
+			fs.Close();
 			return null;
 		}
 

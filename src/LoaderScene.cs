@@ -26,7 +26,7 @@ public class LoaderScene
     public void load()
     {
         // 获取场景
-        status = SceneManager.LoadSceneAsync(levelName);
+        status = SceneManager.LoadSceneAsync(levelName, additiveLoad ? LoadSceneMode.Additive : LoadSceneMode.Single);
 
         status.allowSceneActivation = false;
         fromObj.StartCoroutine(LoadingBegin());

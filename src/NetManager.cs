@@ -57,7 +57,7 @@ public class NetManager : MonoBehaviour
 	}
 
 	public string GetLoginUrl(string id, string userName, string userPwd) {
-		return string.Format("{0}&username={1}&userpwd={2}", m_UrlList [id], userName, userPwd);
+		return string.Format("{0}&username={1}&userpwd={2}", m_UrlList [id], WWW.EscapeURL(userName), WWW.EscapeURL(userPwd));
 	}
 
 	public string GetSearchVehicleInfoUrl(int orderID, int index, int pageSize=10) {
@@ -255,8 +255,9 @@ public class NetManager : MonoBehaviour
 			if(o!=null)
 				o.SendMessage(fun_name, returnData, SendMessageOptions.DontRequireReceiver);
 		}
-		if (isDown) {
+		if (isDown && target != null && IsResult && string.IsNullOrEmpty(www.error)) {
 			target.SendMessage (fun_name_Down, www.texture, SendMessageOptions.DontRequireReceiver);
 		}
+		www.Dispose();
 	}
 }

@@ -112,6 +112,7 @@ public class ParserTests : AppTest
         dm.SaveUserData();
         Assert.Equal(3, PlayerPrefs.GetInt("UserID", 1));
         Assert.Equal("王工", PlayerPrefs.GetString("UserName"));
+        Assert.False(PlayerPrefs.HasKey("UserPwd"));
     }
 
     [Fact]
@@ -140,5 +141,11 @@ public class ParserTests : AppTest
         Engine.Run(0.3f);
         Assert.Equal("DeviceListScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(1.0f, progress[progress.Count - 1]);
+
+        GameObject shown = GameObject.Find("Canvas");
+        new LoaderScene("ConstructionListScene", Gm, null, false, true).load();
+        Engine.Run(0.3f);
+        Assert.True(shown != null);
+        Assert.Equal("DeviceListScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 }

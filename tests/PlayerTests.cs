@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,6 +30,25 @@ public class PlayerTests : AppTest
         AssertPreset(10, "TextAuto");
         Run("tap OnClick10");
         AssertPreset(0, "Text10");
+    }
+
+    [Fact]
+    public void RegisterScreenWithoutANumberOrAReadablePhoto()
+    {
+        Gm.m_ConstructionData.RefreshPicData("13800000001", new Dictionary<int, string>());
+        Gm.m_ConstructionData.DevVehicleExtensionData = new DevVehicleExtensionData { VehicleNo = "浙A1" };
+        Gm.UiLoadType = UIControlTYPE.Update;
+        Run("load DevVehicleRegisterScene");
+        Assert.Equal("DevVehicleExtensionScene", Gm.BackScene);
+
+        string album = Environment.GetEnvironmentVariable("ALBUM_DIR");
+        string empty = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllBytes(Path.Combine(empty, "FullPic.jpg"), new byte[0]);
+        Environment.SetEnvironmentVariable("ALBUM_DIR", empty);
+        Run("tap OnClickPic 2");
+        Environment.SetEnvironmentVariable("ALBUM_DIR", album);
+        Assert.Null(Message());
+        Assert.Null(Ui<Image>("FullPic"));
     }
 
     [Theory]

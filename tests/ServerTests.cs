@@ -86,7 +86,7 @@ public class ServerTests : AppTest, IDisposable
         Run("type UserName 张工", "type UserPwd pw", "tap OnClickLogin");
         Assert.True(WaitFor(() => Message() == "用户名或密码错误"));
         Assert.Equal("LoginScene", Scene());
-        Run("tap BtnOK", "type UserPwd pw7", "tap OnClickLogin");
+        Run("tap BtnOK", "type UserPwd p&w+7", "tap OnClickLogin");
         Assert.True(WaitFor(() => Scene() == "ConstructionListScene"));
         Assert.Equal(7, PlayerPrefs.GetInt("UserID", 1));
     }
@@ -141,11 +141,13 @@ public class ServerTests : AppTest, IDisposable
         Run("tap OnClickUpdate");
         Assert.True(WaitFor(() => Scene() == "DevVehicleRegisterScene"));
         Assert.Equal("港区车队", Ui<InputField>("Company").text);
+        Assert.True(WaitFor(() => Message() == null));
         Run("type VehicleNo HB100");
         GameObject.Find("Canvas").GetComponent<DevVehicleRegisterCtrl>().OnClickUpload();
         Assert.True(WaitFor(() => Message() == "上传成功!"));
         Assert.Contains("\"Id\":1,", Registration());
         Assert.Contains("\"VehicleNo\":\"HB100\"", Registration());
+        Assert.Contains("\"InstalledPic\":\"\"", Registration());
     }
 
     [Fact]

@@ -113,7 +113,7 @@ namespace UnityEngine
                 if (op.progress >= 0.9f && op.allowSceneActivation)
                 {
                     s_Loads.Remove(op);
-                    LoadNow(op.m_Scene);
+                    LoadNow(op.m_Scene, op.m_Additive);
                     op.isDone = true;
                 }
                 else
@@ -124,11 +124,12 @@ namespace UnityEngine
             s_KeysUp.Clear();
         }
 
-        internal static void LoadNow(string name)
+        // An additive load keeps the scene that is open, and it stays the active one.
+        internal static void LoadNow(string name, bool additive = false)
         {
             foreach (GameObject go in s_Objects.ToArray())
             {
-                if (ReferenceEquals(go.transform.parent, null) && !go.m_KeepOnLoad)
+                if (ReferenceEquals(go.transform.parent, null) && !go.m_KeepOnLoad && !additive)
                     go.DestroyNow();
             }
             s_Building = true;
@@ -140,7 +141,8 @@ namespace UnityEngine
             {
                 s_Building = false;
             }
-            SceneManager.s_Active = new Scene(name);
+            if (!additive)
+                SceneManager.s_Active = new Scene(name);
             Component[] pending = s_PendingAwake.ToArray();
             s_PendingAwake.Clear();
             foreach (Component comp in pending)
@@ -234,6 +236,7 @@ namespace UnityEngine
     public sealed class AsyncOperation
     {
         internal string m_Scene;
+        internal bool m_Additive;
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
@@ -341,6 +344,16 @@ namespace UnityEngine
         {
             s_Values[key] = value;
         }
+
+        public static bool HasKey(string key)
+        {
+            return s_Values.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            s_Values.Remove(key);
+        }
     }
 }
 
@@ -354,6 +367,12 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get; }
+    }
+
+    public enum LoadSceneMode
+    {
+        Single,
+        Additive
     }
 
     public static class SceneManager
@@ -370,14 +389,14 @@ namespace UnityEngine.SceneManagement
             Engine.LoadNow(sceneName);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName)
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (!Engine.HasScene(sceneName))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded");
                 return null;
             }
-            AsyncOperation op = new AsyncOperation { m_Scene = sceneName };
+            AsyncOperation op = new AsyncOperation { m_Scene = sceneName, m_Additive = mode == LoadSceneMode.Additive };
             Engine.s_Loads.Add(op);
             return op;
         }

@@ -382,6 +382,12 @@ namespace UnityEngine
         {
             return Engine.StartCoroutine(this, routine);
         }
+
+        // A stopped coroutine is dropped at its next step, as one whose owner is gone.
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.m_Owner = null;
+        }
     }
 
     public sealed class Coroutine

@@ -6,13 +6,15 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient s_Client = new HttpClient();
+        private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         private readonly Task m_Task;
         private byte[] m_Bytes;
         private string m_Error;
@@ -60,9 +62,9 @@ namespace UnityEngine
         {
             try
             {
-                using (HttpResponseMessage response = await s_Client.SendAsync(request))
+                using (HttpResponseMessage response = await s_Client.SendAsync(request, m_Cancel.Token))
                 {
-                    m_Bytes = await response.Content.ReadAsByteArrayAsync();
+                    m_Bytes = await response.Content.ReadAsByteArrayAsync(m_Cancel.Token);
                     if ((int)response.StatusCode >= 400)
                         m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
@@ -97,6 +99,17 @@ namespace UnityEngine
                     texture.LoadImage(m_Bytes);
                 return texture;
             }
+        }
+
+        /// <summary>Ends the request if it is still running.</summary>
+        public void Dispose()
+        {
+            m_Cancel.Cancel();
+        }
+
+        public static string EscapeURL(string s)
+        {
+            return WebUtility.UrlEncode(s);
         }
 
         public static string UnEscapeURL(string s)
