@@ -324,7 +324,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         }
         // A cached company name avoids a network call; otherwise the reply fills the cache and the
         // name is read again in the callback.
-        string cname = gm.m_ConstructionData.GetDepartmentNameByID(DeviceName.text);
+        string cname = gm.m_ConstructionData.GetDepartmentNameByDeviceNo(DeviceName.text);
         if (cname != null)
         {
             CompanyName.text = cname;
@@ -339,7 +339,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
             Dictionary<string, string> headers = form.headers;
             headers["UserId"] = "87";
             headers["AppKey"] = "YOUR_APP_KEY";
-            string url = NetManager.GetInstance().GetDepartmentName(DeviceName.text);
+            string url = NetManager.GetInstance().GetDepartmentNameUrl(DeviceName.text);
 
             NetManager.GetInstance().Call(url, null, headers, null, this.gameObject, "CallBackDepartmentName", false);
         }
@@ -351,7 +351,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         bool isToastMsg = GameManager.GetInstance().SetDepartmentData(data);
         if (!isToastMsg)
         {
-            string tempcomapnyname = gm.m_ConstructionData.GetDepartmentNameByID(DeviceName.text);
+            string tempcomapnyname = gm.m_ConstructionData.GetDepartmentNameByDeviceNo(DeviceName.text);
             if (tempcomapnyname != null)
             {
                 CompanyName.text = tempcomapnyname;

@@ -60,7 +60,7 @@ public class ConstructionData
         DepartmentListData[deviceNo] = data;
     }
 
-    public string GetDepartmentNameByID(string deviceNo)
+    public string GetDepartmentNameByDeviceNo(string deviceNo)
     {
         DepartmentData data;
         if (deviceNo != null && DepartmentListData.TryGetValue(deviceNo, out data))

@@ -76,19 +76,19 @@ public class NetManager : MonoBehaviour
 		return string.Format("api/Construction?search=&number={0}&pageIndex=1&pageSize=10", strNumber);
 	}
 
-	public string GetDeviceItemUrl(string deviceID) {
-		return string.Format("api/Construction?deviceNo={0}", deviceID);
+	public string GetDeviceItemUrl(string deviceNo) {
+		return string.Format("api/Construction?deviceNo={0}", deviceNo);
 	}
 
-	public byte[] GetCheckDevBody(string deviceID) {
-		string strBodyData = "{\"DeviceNum\":\"" + deviceID + "\"}";
+	public byte[] GetCheckDevBody(string deviceNo) {
+		string strBodyData = "{\"DeviceNum\":\"" + deviceNo + "\"}";
 		byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(strBodyData);
 		Debug.Log ("strBodyData:" + strBodyData);
 		return postBytes;
 	}
 
-	public string GetDepartmentName(string deviceID) {
-		return string.Format("api/DeviceAndVehicle?vehicleNo=&dindDeviceType=3&deviceNo={0}", deviceID);
+	public string GetDepartmentNameUrl(string deviceNo) {
+		return string.Format("api/DeviceAndVehicle?vehicleNo=&dindDeviceType=3&deviceNo={0}", deviceNo);
 	}
 
 	private string GetUrl(string id, bool isReal) {

@@ -69,10 +69,10 @@ public class ParserTests : AppTest
     [Fact]
     public void DepartmentIsCachedByDevice()
     {
-        Assert.Null(Gm.m_ConstructionData.GetDepartmentNameByID("13800000001"));
+        Assert.Null(Gm.m_ConstructionData.GetDepartmentNameByDeviceNo("13800000001"));
         string data = "{\"ReturnValue\":{\"DeviceNo\":\"13800000001\",\"DevId\":11,\"Vehicle\":{\"DepartmentId\":22,\"DepartmentName\":\"运输部\"}}}";
         Assert.False(Gm.SetDepartmentData(data));
-        Assert.Equal("运输部", Gm.m_ConstructionData.GetDepartmentNameByID("13800000001"));
+        Assert.Equal("运输部", Gm.m_ConstructionData.GetDepartmentNameByDeviceNo("13800000001"));
         DepartmentData dept = Gm.m_ConstructionData.DepartmentListData["13800000001"];
         Assert.Equal(11, dept.DevId);
         Assert.Equal(22, dept.DepartmentId);
@@ -97,7 +97,7 @@ public class ParserTests : AppTest
         Assert.Equal("api/Construction/?orderID=7&pageIndex=1&pageSize=5", net.GetSearchVehicleInfoUrl(7, 1, 5));
         Assert.Equal("api/Construction?deviceNo=138", net.GetDeviceItemUrl("138"));
         Assert.Equal("api/Construction?search=&number=138&pageIndex=1&pageSize=10", net.GetDeviceForNumUrl("138"));
-        Assert.Equal("api/DeviceAndVehicle?vehicleNo=&dindDeviceType=3&deviceNo=138", net.GetDepartmentName("138"));
+        Assert.Equal("api/DeviceAndVehicle?vehicleNo=&dindDeviceType=3&deviceNo=138", net.GetDepartmentNameUrl("138"));
         Assert.Equal("api/Login/?type=1&username=u&userpwd=p", net.GetLoginUrl("Login", "u", "p"));
         Assert.Equal("{\"DeviceNum\":\"138\"}", System.Text.Encoding.UTF8.GetString(net.GetCheckDevBody("138")));
     }
