@@ -351,10 +351,10 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         bool isToastMsg = GameManager.GetInstance().SetDepartmentData(data);
         if (!isToastMsg)
         {
-            string tempcomapnyname = gm.m_ConstructionData.GetDepartmentNameByDeviceNo(DeviceName.text);
-            if (tempcomapnyname != null)
+            string companyName = gm.m_ConstructionData.GetDepartmentNameByDeviceNo(DeviceName.text);
+            if (companyName != null)
             {
-                CompanyName.text = tempcomapnyname;
+                CompanyName.text = companyName;
             }
         }
     }

@@ -433,11 +433,11 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
 
         Utils.ShowLoadingUI(null, false);
         WWWForm form = new WWWForm();
-        Dictionary<string, string> dic = form.headers;
+        Dictionary<string, string> headers = form.headers;
         // Falls back to user id 1 when no id is stored.
-        dic["UserId"] = PlayerPrefs.GetInt("UserID", 1).ToString();
-        byte[] array = NetManager.GetInstance().GetCheckDevBody(DeviceName.text);
-		NetManager.GetInstance().Call("DeviceItemByLocation", (WWWForm)null, dic, array, gameObject, "CheckDevCallBack", true);
+        headers["UserId"] = PlayerPrefs.GetInt("UserID", 1).ToString();
+        byte[] body = NetManager.GetInstance().GetCheckDevBody(DeviceName.text);
+		NetManager.GetInstance().Call("DeviceItemByLocation", (WWWForm)null, headers, body, gameObject, "CheckDevCallBack", true);
     }
 
     private void CheckDevCallBack(string data){

@@ -608,9 +608,9 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
     /// Ten turns every signal on, Four turns on only Anode, Cathode, Speed and CutOffOilPower,
     /// Custom turns all off; the chosen label is white and the others dimmed.
     /// </summary>
-    void SetStatus(TYPE Type)
+    void SetStatus(TYPE type)
     {
-        if (Type == TYPE.Custom)
+        if (type == TYPE.Custom)
         {
             TgAcc.isOn = false;
             TgLeftTurn.isOn = false;
@@ -626,7 +626,7 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
             Text4.color = new Color(0, 0, 0, 0.5f);
             TextAuto.color = Color.white;
         }
-        else if (Type == TYPE.Ten)
+        else if (type == TYPE.Ten)
         {
             TgAcc.isOn = true;
             TgLeftTurn.isOn = true;

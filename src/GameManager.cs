@@ -124,22 +124,22 @@ public class GameManager : MonoBehaviour {
 		m_ConstructionData.PageInfo = page;
 		Debug.Log ("ConstructionCtrl:ConstructionOrderCallBack:PageIndex=" + page.PageIndex);
 
-		foreach (JSONObject data1 in json.GetField("DataList").list) {
-			if (data1.GetField("Id") == null)
+		foreach (JSONObject row in json.GetField("DataList").list) {
+			if (row.GetField("Id") == null)
 				return IsErrorCode;
 			ConstructionOrderData item = new ConstructionOrderData();
-			item.Id = (int)data1.GetField ("Id").n;
-			item.OrderID = (int)data1.GetField ("OrderID").n;
-			item.TotalCount = (int)data1.GetField ("TotalCount").n;
-			item.InstalledCount = (int)data1.GetField ("InstalledCount").n;
-			item.DeviceInstallCount = (int)data1.GetField ("DeviceInstallCount").n;
-			item.DeviceInstalledCount = (int)data1.GetField ("DeviceInstalledCount").n;
-			item.Name = data1.GetField ("Name").str;
-			item.StateName = data1.GetField ("StateName").str;
-			item.RequireTime = data1.GetField ("RequireTime").str;
-			item.RequireTimeStr = data1.GetField ("RequireTimeStr").str;
-			item.TypeName = data1.GetField ("TypeName").str;
-			item.Remark = data1.GetField ("Remark").str;
+			item.Id = (int)row.GetField ("Id").n;
+			item.OrderID = (int)row.GetField ("OrderID").n;
+			item.TotalCount = (int)row.GetField ("TotalCount").n;
+			item.InstalledCount = (int)row.GetField ("InstalledCount").n;
+			item.DeviceInstallCount = (int)row.GetField ("DeviceInstallCount").n;
+			item.DeviceInstalledCount = (int)row.GetField ("DeviceInstalledCount").n;
+			item.Name = row.GetField ("Name").str;
+			item.StateName = row.GetField ("StateName").str;
+			item.RequireTime = row.GetField ("RequireTime").str;
+			item.RequireTimeStr = row.GetField ("RequireTimeStr").str;
+			item.TypeName = row.GetField ("TypeName").str;
+			item.Remark = row.GetField ("Remark").str;
 			orderData.Add (item);
 		}
 		if (orderData.Count > 0) {
@@ -166,12 +166,12 @@ public class GameManager : MonoBehaviour {
 		CurPage = page.PageIndex;
 
 		List<VehicleInfo> vehicleList = new List<VehicleInfo> ();
-		foreach (JSONObject data1 in json.GetField("DataList").list) {
-			if (data1.GetField ("DeviceNo") == null)
+		foreach (JSONObject row in json.GetField("DataList").list) {
+			if (row.GetField ("DeviceNo") == null)
 				return IsErrorCode;
 			VehicleInfo item = new VehicleInfo();
-			item.DeviceNo = data1.GetField ("DeviceNo").str;
-			item.VehicleNo = data1.GetField ("VehicleNo").str;
+			item.DeviceNo = row.GetField ("DeviceNo").str;
+			item.VehicleNo = row.GetField ("VehicleNo").str;
 			vehicleList.Add (item);
 		}
 		if (iOrderID != -1) {
@@ -239,33 +239,33 @@ public class GameManager : MonoBehaviour {
 		GpsData Data = new GpsData ();
 		AttachData atta = new AttachData ();
 		CStatusData Status = new CStatusData();
-		foreach (JSONObject data1 in json.GetField("DataList").list) {
-			if (data1.GetField ("Height") == null)
+		foreach (JSONObject row in json.GetField("DataList").list) {
+			if (row.GetField ("Height") == null)
 				return IsErrorCode;
-			Data.Height = (int)data1.GetField ("Height").n;
-			Data.Weight = (int)data1.GetField ("Weight").n;
-			Data.Speed = (int)data1.GetField ("Speed").n;
-			Data.Direction = (int)data1.GetField ("Direction").n;
-			Data.Mileage = (int)data1.GetField ("Mileage").n;
-			Data.DriveSpeed = (int)data1.GetField ("DriveSpeed").n;
-			Data.OnlineStatus = (int)data1.GetField ("OnlineStatus").n;
-			Data.Lat = (float)data1.GetField("Lat").n;
-			Data.Lon = (float)data1.GetField("Lon").n;
-			Data.PhoneNum = data1.GetField ("PhoneNum").str;
-			Data.VehicleNo = data1.GetField ("VehicleNo").str;
-			Data.GpsTime = data1.GetField ("GpsTime").str;
-			Data.Oil = data1.GetField ("Oil").str;
-			Data.DrumDirect = data1.GetField ("DrumDirect").str;
-			Data.DrumSpeed = data1.GetField ("DrumSpeed").str;
-			Data.PoiInfo = data1.GetField ("PoiInfo").str;
-			Data.GpsDateTime = data1.GetField ("GpsDateTime").str;
-			Data.VehType = data1.GetField ("VehType").str;
-			Data.PlateColor = data1.GetField ("PlateColor").str;
-			Data.OutlineSec = data1.GetField ("OutlineSec").str;
-			Data.VehicleStatus = data1.GetField ("VehicleStatus").str;
-			Data.HeartTime = data1.GetField ("HeartTime").str;
+			Data.Height = (int)row.GetField ("Height").n;
+			Data.Weight = (int)row.GetField ("Weight").n;
+			Data.Speed = (int)row.GetField ("Speed").n;
+			Data.Direction = (int)row.GetField ("Direction").n;
+			Data.Mileage = (int)row.GetField ("Mileage").n;
+			Data.DriveSpeed = (int)row.GetField ("DriveSpeed").n;
+			Data.OnlineStatus = (int)row.GetField ("OnlineStatus").n;
+			Data.Lat = (float)row.GetField("Lat").n;
+			Data.Lon = (float)row.GetField("Lon").n;
+			Data.PhoneNum = row.GetField ("PhoneNum").str;
+			Data.VehicleNo = row.GetField ("VehicleNo").str;
+			Data.GpsTime = row.GetField ("GpsTime").str;
+			Data.Oil = row.GetField ("Oil").str;
+			Data.DrumDirect = row.GetField ("DrumDirect").str;
+			Data.DrumSpeed = row.GetField ("DrumSpeed").str;
+			Data.PoiInfo = row.GetField ("PoiInfo").str;
+			Data.GpsDateTime = row.GetField ("GpsDateTime").str;
+			Data.VehType = row.GetField ("VehType").str;
+			Data.PlateColor = row.GetField ("PlateColor").str;
+			Data.OutlineSec = row.GetField ("OutlineSec").str;
+			Data.VehicleStatus = row.GetField ("VehicleStatus").str;
+			Data.HeartTime = row.GetField ("HeartTime").str;
 				
-			JSONObject status = data1.GetField ("Status");
+			JSONObject status = row.GetField ("Status");
 			Status.ACC = status.GetField ("ACC").b;
 			Status.Located = status.GetField ("Located").b;
 			Status.LatInfo = status.GetField ("LatInfo").b;
@@ -283,7 +283,7 @@ public class GameManager : MonoBehaviour {
 			Status.FrontDoor = status.GetField ("FrontDoor").b;
 			Data.Status = Status;
 
-			foreach (JSONObject attach in data1.GetField("Attach").list) {
+			foreach (JSONObject attach in row.GetField("Attach").list) {
 				JSONObject attachObject = attach.GetField ("AttachObject");
 
 				atta.AttachId = (int)attach.GetField ("AttachId").n;
@@ -357,14 +357,14 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public Sprite Base64StringToSprite(string base64) {
-		Texture2D _texture = new Texture2D (4, 4,TextureFormat.ARGB32,false);;
+		Texture2D texture = new Texture2D (4, 4,TextureFormat.ARGB32,false);;
 		try {
 			byte[] btImage = System.Convert.FromBase64String(base64);
-			_texture.LoadImage (btImage);
+			texture.LoadImage (btImage);
 		} catch (System.Exception e) {
 			Debug.LogError (e.Message);
 		}
-		Sprite sprite = Sprite.Create (_texture, new Rect (0, 0, _texture.width, _texture.height),new Vector2(0,0));
+		Sprite sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height),new Vector2(0,0));
 		return sprite; 
 	}
 

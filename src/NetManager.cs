@@ -211,7 +211,7 @@ public class NetManager : MonoBehaviour
 	/// <param name="fun_name">执行方法名</param>
 	/// <returns></returns>
 	IEnumerator ServerCall(string url, WWWForm form, GameObject target, string object_name, string fun_name,
-		Dictionary<string,string> headers=null, byte[] rawData=null, bool isDown = false, string fun_name_Down = null) 
+		Dictionary<string,string> headers=null, byte[] rawData=null, bool isDown = false, string fun_name_down = null) 
 	{
 		Debug.Log ("server call1:" + url);
 		bool IsResult = true;
@@ -256,7 +256,7 @@ public class NetManager : MonoBehaviour
 				o.SendMessage(fun_name, returnData, SendMessageOptions.DontRequireReceiver);
 		}
 		if (isDown && target != null && IsResult && string.IsNullOrEmpty(www.error)) {
-			target.SendMessage (fun_name_Down, www.texture, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage (fun_name_down, www.texture, SendMessageOptions.DontRequireReceiver);
 		}
 		www.Dispose();
 	}
