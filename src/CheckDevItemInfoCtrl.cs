@@ -99,7 +99,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         // call earlier would look up the company with the editor's placeholder text.
         GetDepartmentNameReq();
         string id = PlayerPrefs.GetInt("UserID", 1).ToString();
-        string name = PlayerPrefs.GetString("UserName").ToString();
+        string name = PlayerPrefs.GetString("UserName");
         string phonenum = DeviceName.text;
 
         // Shared JSON fragment with no closing brace; each command appends its own tail, which
@@ -162,7 +162,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
         if (lightType == LightType.None)
         {
             isRefresh = true;
-        };
+        }
         // A pending command is cleared once the device reports the state it asked for, so the
         // buttons follow the device again from then on.
         if (mGpsData.Attach.LeightOn && lightType == LightType.Close)

@@ -139,12 +139,12 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
 
         if (mExtensionData.DeviceNo != null)
         {
-            DeviceName.text = mExtensionData.DeviceNo.ToString();
+            DeviceName.text = mExtensionData.DeviceNo;
         }
 
         if (mExtensionData.CompanyName != null)
         {
-            Company.text = mExtensionData.CompanyName.ToString();
+            Company.text = mExtensionData.CompanyName;
         }
 
         if (mExtensionData.DriverPhoneNum != null)
@@ -326,7 +326,7 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
                 // The callback name in mDownCallBackDict is handed to the network layer, so each
                 // name must match a public method on this object, and slot indices in the URL,
                 // callback and image dictionaries must stay aligned.
-                NetManager.GetInstance().Call(mDownUrlDict[iPicIndex], (WWWForm)null, gameObject, "DownCallBack", false, true, mDownCallBackDict[iPicIndex]);
+                NetManager.GetInstance().Call(mDownUrlDict[iPicIndex], null, gameObject, "DownCallBack", false, true, mDownCallBackDict[iPicIndex]);
             }
             iPicIndex++;
 
@@ -437,7 +437,7 @@ public class DevVehicleExtensionCtrl : MonoBehaviour
         // Falls back to user id 1 when no id is stored.
         headers["UserId"] = PlayerPrefs.GetInt("UserID", 1).ToString();
         byte[] body = NetManager.GetInstance().GetCheckDevBody(DeviceName.text);
-		NetManager.GetInstance().Call("DeviceItemByLocation", (WWWForm)null, headers, body, gameObject, "CheckDevCallBack", true);
+		NetManager.GetInstance().Call("DeviceItemByLocation", null, headers, body, gameObject, "CheckDevCallBack", true);
     }
 
     private void CheckDevCallBack(string data){

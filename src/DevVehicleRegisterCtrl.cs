@@ -146,15 +146,15 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
         }
         if (mExtensionData.DeviceNo != null)
         {
-            DeviceName.text = mExtensionData.DeviceNo.ToString();
+            DeviceName.text = mExtensionData.DeviceNo;
         }
         if (mExtensionData.VehicleNo != null)
         {
-            VehicleNo.text = mExtensionData.VehicleNo.ToString();
+            VehicleNo.text = mExtensionData.VehicleNo;
         }
         if (mExtensionData.CompanyName != null)
         {
-            Company.text = mExtensionData.CompanyName.ToString();
+            Company.text = mExtensionData.CompanyName;
         }
 
         if (mExtensionData.DriverPhoneNum != null)

@@ -357,7 +357,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public Sprite Base64StringToSprite(string base64) {
-		Texture2D texture = new Texture2D (4, 4,TextureFormat.ARGB32,false);;
+		Texture2D texture = new Texture2D (4, 4,TextureFormat.ARGB32,false);
 		try {
 			byte[] btImage = System.Convert.FromBase64String(base64);
 			texture.LoadImage (btImage);
