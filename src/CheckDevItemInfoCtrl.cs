@@ -375,8 +375,7 @@ public class CheckDevItemInfoCtrl : MonoBehaviour
     //返回
     public void OnClickBack()
     {
-        LoaderScene _loaderScene = new LoaderScene(GameManager.GetInstance().BackScene, this);
-        _loaderScene.load();
+        new LoaderScene(GameManager.GetInstance().BackScene, this).load();
     }
 
     //更新, 不重载场景

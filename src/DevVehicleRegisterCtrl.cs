@@ -310,8 +310,7 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
     public void OnClickBack()
     {
         // Back navigates to whichever scene Start or CallBackData last stored in gm.BackScene.
-        LoaderScene loader = new LoaderScene(gm.BackScene, this, null, false, false);
-        loader.load();
+        new LoaderScene(gm.BackScene, this, null, false, false).load();
     }
     #endregion
 
@@ -343,8 +342,7 @@ public class DevVehicleRegisterCtrl : MonoBehaviour
         {
             // Back from the extension screen should return here rather than to the list.
             gm.BackScene = "DevVehicleRegisterScene";
-            LoaderScene loader = new LoaderScene("DevVehicleExtensionScene", this, null, false, false);
-            loader.load();
+            new LoaderScene("DevVehicleExtensionScene", this, null, false, false).load();
         }
     }
 

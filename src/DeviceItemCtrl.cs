@@ -74,8 +74,7 @@ public class DeviceItemCtrl : MonoBehaviour
         if (!bShowError)
         {
             GameManager.GetInstance().m_VehicleInfo = mDeviceData;
-            LoaderScene loader = new LoaderScene("CheckDevInfoScene", this, null, false, false);
-            loader.load();
+            new LoaderScene("CheckDevInfoScene", this, null, false, false).load();
         }
     }
 }
